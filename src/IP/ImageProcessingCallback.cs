@@ -88,9 +88,10 @@ namespace PELRIMEX.FPSDK.IP
         private bool OnSkeletonCompleteInternal(UInt32 FingerIndex, IntPtr skeleton, Int32 size)
         {
             // The skeleton is copied into a managed array, so the user callback never sees the
-            // native pointer.
+            // native pointer; the native side leaves the buffer to its client, so it is freed here.
             byte[] testArray = new byte[size];
             Marshal.Copy(skeleton, testArray, 0, size);
+            NativeSDK_IPWrapper.freeSkeleton(sdkHandle, skeleton);
             return OnSkeletonCompleteCallback(FingerIndex, testArray);
         }
     }

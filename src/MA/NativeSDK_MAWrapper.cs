@@ -12,7 +12,7 @@ namespace PELRIMEX.FPSDK.MA
         /// <summary>
         /// Returns the number of algorithms supported in the shared library
         /// </summary>
-        [DllImport("fpSDK_IP", CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("fpSDK_MA", CallingConvention = CallingConvention.Cdecl)]
         internal static extern Int32 getAlgorithmCount_MA(out UInt32 count);
 
         /// <summary>
@@ -20,13 +20,13 @@ namespace PELRIMEX.FPSDK.MA
         /// Call getAlgorithmCount_MA prior to this function to determine the maximum value
         /// of algorithm index accepted by this function.
         /// </summary>
-        [DllImport("fpSDK_IP", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
+        [DllImport("fpSDK_MA", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         internal static extern Int32 getAlgorithm_MA(UInt32 index, StringBuilder algorithm, ref UInt32 length);
 
         /// <summary>
         /// Returns default algorithm ID. Construct MA object without algorithm ID to use default algorithm.
         /// </summary>
-        [DllImport("fpSDK_IP", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
+        [DllImport("fpSDK_MA", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         internal static extern Int32 getDefaultAlgorithm_MA(StringBuilder defaultAlgorithm, ref UInt32 length);
 
         /// <summary>

@@ -244,7 +244,7 @@ namespace PELRIMEX.FPSDK.TI
             // The buffer is sized to the 256 entries the delegate marshals; only the first
             // numMinutiae are returned.
             Minutiae[] minutiae = new Minutiae[256];
-            UInt32 numMinutiae = 0;
+            UInt32 numMinutiae = (UInt32)minutiae.Length;
 
             int rc = _getMinutiae(m_Handle, Template, (UInt32)FingerIndex, ref numMinutiae, minutiae);
 
@@ -269,7 +269,7 @@ namespace PELRIMEX.FPSDK.TI
             // Sized to the 16 entries declared on the delegate; the result is trimmed to
             // numSingularity.
             Singularity[] singularity = new Singularity[16];
-            UInt32 numSingularity = 0;
+            UInt32 numSingularity = (UInt32)singularity.Length;
 
             int rc = _getSingularity(m_Handle, Template, (UInt32)FingerIndex, ref numSingularity, singularity, out Pattern);
             FPSDKException.CheckResult(rc);
