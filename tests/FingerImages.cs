@@ -51,8 +51,9 @@ namespace PELRIMEX.FPSDK.Tests
         /// The finger's area at (dx, dy) in a 160 by 176 image with a 4-pixel margin; ridges of the
         /// given grey on a background of 225.
         /// </summary>
-        public byte[] Draw(int dx, int dy, byte ridge = 30, int width = 160, int height = 176)
+        public byte[] Draw(int dx, int dy, byte ridge = 30)
         {
+            const int width = 160, height = 176;
             var header = Encoding.ASCII.GetBytes("P5\n# finger\n" + width + " " + height + "\n255\n");
             var image = new byte[header.Length + width * height];
             header.CopyTo(image, 0);
