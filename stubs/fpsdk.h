@@ -79,7 +79,7 @@ static inline const uint8_t *fp_area(const fp_record *r) { return (const uint8_t
 
 uint32_t fp_checksum(const uint8_t *data, size_t size);
 size_t fp_record_size(const fp_record *r);
-int fp_open(const uint8_t *t);
+int fp_open(const uint8_t *t, const fp_record **recs, uint32_t *count);
 int fp_get_record(const uint8_t *t, int64_t index, const fp_record **rec);
 uint8_t *fp_template_new(const fp_record *const *recs, uint32_t count, uint32_t *size);
 int fp_views(const uint8_t *t, fp_view *views, uint32_t *count);

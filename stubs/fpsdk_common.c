@@ -52,7 +52,8 @@ size_t fp_record_size(const fp_record *r)
     return sizeof(fp_record) + ((area + 3) & ~(size_t)3);
 }
 
-int fp_open(const uint8_t *t)
+/* Checks a template and lists its records (recs: room for FP_MAX_FINGERS, or NULL). */
+int fp_open(const uint8_t *t, const fp_record **recs, uint32_t *count)
 {
     if (!t)
         return FP_ERR_NULL;
@@ -68,22 +69,27 @@ int fp_open(const uint8_t *t)
         if (offset + sizeof(fp_record) > h->size || r->nmin > FP_MAX_MINUTIAE || r->nsing > FP_MAX_SINGULARITIES ||
             fp_frame_width(r->frame) < 1 || fp_frame_height(r->frame) < 1)
             return FP_ERR_TEMPLATE;
+        if (recs)
+            recs[i] = r;
         offset += fp_record_size(r);
     }
-    return offset == h->size ? FP_OK : FP_ERR_TEMPLATE;
+    if (offset != h->size)
+        return FP_ERR_TEMPLATE;
+    if (count)
+        *count = h->count;
+    return FP_OK;
 }
 
 int fp_get_record(const uint8_t *t, int64_t index, const fp_record **rec)
 {
-    int rc = fp_open(t);
+    const fp_record *recs[FP_MAX_FINGERS];
+    uint32_t count;
+    int rc = fp_open(t, recs, &count);
     if (rc != FP_OK)
         return rc;
-    if (index < 0 || index >= ((const fp_header *)t)->count)
+    if (index < 0 || index >= count)
         return FP_ERR_INDEX;
-    const uint8_t *p = t + sizeof(fp_header);
-    for (int64_t i = 0; i < index; ++i)
-        p += fp_record_size((const fp_record *)p);
-    *rec = (const fp_record *)p;
+    *rec = recs[index];
     return FP_OK;
 }
 
@@ -113,16 +119,15 @@ uint8_t *fp_template_new(const fp_record *const *recs, uint32_t count, uint32_t 
 
 int fp_views(const uint8_t *t, fp_view *views, uint32_t *count)
 {
-    int rc = fp_open(t);
+    const fp_record *recs[FP_MAX_FINGERS];
+    int rc = fp_open(t, recs, count);
     if (rc != FP_OK)
         return rc;
-    *count = ((const fp_header *)t)->count;
-    const uint8_t *p = t + sizeof(fp_header);
-    for (uint32_t i = 0; i < *count; p += fp_record_size((const fp_record *)p), ++i)
+    for (uint32_t i = 0; i < *count; ++i)
     {
-        views[i].finger = ((const fp_record *)p)->finger;
-        views[i].n = ((const fp_record *)p)->nmin;
-        views[i].min = ((const fp_record *)p)->min;
+        views[i].finger = recs[i]->finger;
+        views[i].n = recs[i]->nmin;
+        views[i].min = recs[i]->min;
     }
     return FP_OK;
 }

@@ -91,18 +91,18 @@ FP_EXPORT int32_t sliceTemplate(void *handle, const uint8_t *tmpl, fp_holder **s
 {
     if (!handle || !sliced || !numSliced)
         return FP_ERR_NULL;
-    int rc = fp_open(tmpl);
+    const fp_record *recs[FP_MAX_FINGERS];
+    uint32_t count;
+    int rc = fp_open(tmpl, recs, &count);
     if (rc != FP_OK)
         return rc;
-    uint32_t count = ((const fp_header *)tmpl)->count;
     size_t total = count * sizeof(fp_holder) + ((const fp_header *)tmpl)->size + count * sizeof(fp_header);
     fp_holder *holders = malloc(total ? total : 1);
     uint8_t *p = (uint8_t *)(holders + count);
     for (uint32_t i = 0; i < count; ++i)
     {
-        const fp_record *r;
+        const fp_record *r = recs[i];
         uint32_t size;
-        fp_get_record(tmpl, i, &r);
         uint8_t *single = fp_template_new(&r, 1, &size);
         memcpy(p, single, size);
         free(single);
@@ -123,19 +123,17 @@ FP_EXPORT int32_t glueTemplates(void *handle, const fp_holder *templates, int32_
         return FP_ERR_NULL;
     if (numTemplates < 1 || numTemplates > FP_MAX_FINGERS)
         return FP_ERR_SIZE;
-    const fp_record *recs[FP_MAX_FINGERS];
-    uint32_t count = 0;
+    const fp_record *recs[FP_MAX_FINGERS], *part[FP_MAX_FINGERS];
+    uint32_t count = 0, n;
     for (int32_t i = 0; i < numTemplates; ++i)
     {
-        int rc = fp_open(templates[i].pTemplate);
+        int rc = fp_open(templates[i].pTemplate, part, &n);
         if (rc != FP_OK)
             return rc;
-        for (uint32_t j = 0; j < ((const fp_header *)templates[i].pTemplate)->count; ++j)
-        {
-            if (count == FP_MAX_FINGERS)
-                return FP_ERR_SIZE;
-            fp_get_record(templates[i].pTemplate, j, &recs[count++]);
-        }
+        if (count + n > FP_MAX_FINGERS)
+            return FP_ERR_SIZE;
+        memcpy(recs + count, part, n * sizeof(part[0]));
+        count += n;
     }
     if (count == 0)
         return FP_ERR_TEMPLATE;

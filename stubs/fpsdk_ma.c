@@ -69,7 +69,7 @@ FP_EXPORT int32_t loadTemplate(void *handle, const uint8_t *tmpl)
 {
     if (!handle)
         return FP_ERR_NULL;
-    int rc = fp_open(tmpl);
+    int rc = fp_open(tmpl, NULL, NULL);
     if (rc != FP_OK)
         return rc;
     fp_handle *h = handle;

@@ -46,9 +46,10 @@ FP_EXPORT int32_t getNFingers(void *handle, const uint8_t *tmpl, int32_t *nFinge
 {
     if (!handle || !nFingers)
         return FP_ERR_NULL;
-    int rc = fp_open(tmpl);
+    uint32_t count;
+    int rc = fp_open(tmpl, NULL, &count);
     if (rc == FP_OK)
-        *nFingers = (int32_t)((const fp_header *)tmpl)->count;
+        *nFingers = (int32_t)count;
     return rc;
 }
 
