@@ -30,6 +30,8 @@ int fp_copy_id(const char *id, char *buffer, uint32_t *length)
     if (!buffer || !length)
         return FP_ERR_NULL;
     size_t n = strlen(id) > 64 ? 64 : strlen(id);
+    if (*length < n + 1) /* length comes in as the buffer's capacity */
+        return FP_ERR_SIZE;
     memcpy(buffer, id, n);
     buffer[n] = 0;
     *length = (uint32_t)n;

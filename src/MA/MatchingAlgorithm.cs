@@ -102,17 +102,19 @@ namespace PELRIMEX.FPSDK.MA
             // One 65-character buffer is reused for every ID and for the default, so each result
             // is copied out with ToString before the next call overwrites it.
             StringBuilder defaultAlg = new StringBuilder(65);
-            // length starts at 0 and is passed by reference each time; the native side reads and
-            // may update it, and the updated value carries into the next call.
+            // length carries the buffer's capacity in and the ID's length out, so it is set to the
+            // capacity again before each call.
             uint length = 0;
             // get all algorithms
             for (uint i = 0; i < count; ++i)
             {
+                length = (uint)defaultAlg.Capacity;
                 FPSDKException.CheckResult(_getAlgorithm(i, defaultAlg, ref length));
                 array[i] = defaultAlg.ToString();
             }
 
             // get default algorithm
+            length = (uint)defaultAlg.Capacity;
             FPSDKException.CheckResult(_getDefaultAlg(defaultAlg, ref length));
             DefaultAlgorithm = defaultAlg.ToString();
             return array;

@@ -119,11 +119,13 @@ namespace PELRIMEX.FPSDK.TI
             // get all algorithms
             for (uint i = 0; i < count; ++i)
             {
+                length = (uint)defaultAlg.Capacity;
                 FPSDKException.CheckResult(_getAlgorithm(i, defaultAlg, ref length));
                 array[i] = defaultAlg.ToString();
             }
 
             // get default algorithm
+            length = (uint)defaultAlg.Capacity;
             FPSDKException.CheckResult(_getDefaultAlg(defaultAlg, ref length));
             DefaultAlgorithm = defaultAlg.ToString();
             return array;
