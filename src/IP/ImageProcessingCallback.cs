@@ -54,10 +54,10 @@ namespace PELRIMEX.FPSDK.IP
             OnSkeletonCompleteCallback = OnSkeletonComplete;
             // A missing user callback yields a null internal delegate, which reaches the native
             // side as a null function pointer and skips that step's callback.
-            this.OnPreprocessingComplete = ((OnPreprocessingCompleteCallback == null) ? (OnPreprocessingCompleteInternalDelegate)null : new OnPreprocessingCompleteInternalDelegate(OnPreprocessingCompleteInternal));
-            this.OnQualityCheckComplete = ((OnQualityCheckCompleteCallback == null) ? (OnQualityCheckCompleteInternalDelegate)null : new OnQualityCheckCompleteInternalDelegate(OnQualityCheckCompleteInternal));
-            this.OnProcessingComplete = ((OnProcessingCompleteCallback == null) ? (OnProcessingCompleteInternalDelegate)null : new OnProcessingCompleteInternalDelegate(OnProcessingCompleteInternal));
-            this.OnSkeletonComplete = ((OnSkeletonCompleteCallback == null) ? (OnSkeletonCompleteInternalDelegate)null : new OnSkeletonCompleteInternalDelegate(OnSkeletonCompleteInternal));
+            this.OnPreprocessingComplete = ((OnPreprocessingCompleteCallback == null) ? null : new OnPreprocessingCompleteInternalDelegate(OnPreprocessingCompleteInternal));
+            this.OnQualityCheckComplete = ((OnQualityCheckCompleteCallback == null) ? null : new OnQualityCheckCompleteInternalDelegate(OnQualityCheckCompleteInternal));
+            this.OnProcessingComplete = ((OnProcessingCompleteCallback == null) ? null : new OnProcessingCompleteInternalDelegate(OnProcessingCompleteInternal));
+            this.OnSkeletonComplete = ((OnSkeletonCompleteCallback == null) ? null : new OnSkeletonCompleteInternalDelegate(OnSkeletonCompleteInternal));
         }
 
         public IPCallback(OnPreprocessingCompleteDelegate OnPreprocessingComplete, OnQualityCheckCompleteDelegate OnQualityCheckComplete, OnProcessingCompleteDelegate OnProcessingComplete, OnSkeletonCompleteDelegate OnSkeletonComplete, IntPtr handle) :
