@@ -89,10 +89,10 @@ namespace PELRIMEX.FPSDK.IP
         {
             // The skeleton is copied into a managed array, so the user callback never sees the
             // native pointer; the native side leaves the buffer to its client, so it is freed here.
-            byte[] testArray = new byte[size];
-            Marshal.Copy(skeleton, testArray, 0, size);
+            byte[] skeletonBytes = new byte[size];
+            Marshal.Copy(skeleton, skeletonBytes, 0, size);
             NativeSDK_IPWrapper.freeSkeleton(sdkHandle, skeleton);
-            return OnSkeletonCompleteCallback(FingerIndex, testArray);
+            return OnSkeletonCompleteCallback(FingerIndex, skeletonBytes);
         }
     }
 }
