@@ -31,7 +31,7 @@ namespace PELRIMEX.FPSDK.TI
 		internal static extern IntPtr initSDK_TI(string AlgorithmID);
 
 		[DllImport("fpSDK_TI", EntryPoint = "closeSDK_TI")]
-		internal static extern void closeSDK_TI(IntPtr H);
+		internal static extern void closeSDK_TI(IntPtr hHandle);
 
 		[DllImport("fpSDK_TI", EntryPoint = "getQuality")]
 		internal static extern int getQuality(IntPtr hHandle, byte[] pTempl, int FingerIndex, out byte quality);
