@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 namespace PELRIMEX.FPSDK.ACC
 {
 	public interface IAccelerator

@@ -1,4 +1,3 @@
-using System.CodeDom.Compiler;
 using System.Runtime.InteropServices;
 namespace PELRIMEX.FPSDK.MA
 {

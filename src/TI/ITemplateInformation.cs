@@ -1,4 +1,3 @@
-using System.CodeDom.Compiler;
 using System.Drawing;
 namespace PELRIMEX.FPSDK.TI
 {

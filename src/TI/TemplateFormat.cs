@@ -1,4 +1,3 @@
-using System.CodeDom.Compiler;
 namespace PELRIMEX.FPSDK.TI
 {
 	/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 namespace PELRIMEX.FPSDK.TI
 {
 	/// <summary>

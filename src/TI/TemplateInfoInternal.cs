@@ -1,5 +1,4 @@
 using PELRIMEX.FPSDK;
-using System.CodeDom.Compiler;
 using System.Runtime.InteropServices;
 namespace PELRIMEX.FPSDK.TI
 {
